@@ -1,0 +1,9 @@
+using UnityEngine;
+using VoxelBusters.NativePlugins;
+
+namespace VoxelBusters.NativePlugins.Demo
+{
+	public class BillingDemo : NPDisabledFeatureDemo
+	{
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using VoxelBusters.NativePlugins;
+
+namespace VoxelBusters.NativePlugins.Demo
+{
+	public class CloudServicesDemo : NPDisabledFeatureDemo
+	{
+
+	}
+}
