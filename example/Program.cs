@@ -1,6 +1,7 @@
 // The host's part, as the Unity editor and player would play it: builds the scene from src/'s classes, runs frames,
 // feeds taps and physics contacts, and takes typed commands (see README.md).
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -112,10 +113,11 @@ public class Scene
     public bool KnockedOut => cat.playerTr.GetChild(3).gameObject.activeSelf;
     public bool InAir => cat.playerTr.GetChild(1).gameObject.activeSelf;
 
+    IEnumerable<Transform> IncomingLoaves => Enumerable.Range(0, bread.breadStackTr.childCount).Select(bread.breadStackTr.GetChild);
+
     public Transform NearestLoaf()
     {
-        return Enumerable.Range(0, bread.breadStackTr.childCount).Select(bread.breadStackTr.GetChild)
-            .OrderBy(t => Math.Abs(t.position.x)).FirstOrDefault();
+        return IncomingLoaves.OrderBy(t => Math.Abs(t.position.x)).FirstOrDefault();
     }
 
     // One frame, then the contacts physics would give: a jump lasts AirFrames; coming down, the cat lands on the Top of
@@ -173,8 +175,7 @@ public class Scene
     public string Status()
     {
         Text bonus = cat.bonusScoreObj.GetComponent<Text>();
-        string incoming = string.Join(" ", Enumerable.Range(0, bread.breadStackTr.childCount)
-            .Select(i => bread.breadStackTr.GetChild(i).position.x.ToString("0.00", CultureInfo.InvariantCulture)));
+        string incoming = string.Join(" ", IncomingLoaves.Select(t => t.position.x.ToString("0.00", CultureInfo.InvariantCulture)));
         return string.Format("score {0} | coins {1} | best {2} | landed {3} | incoming [{4}] | cat {5} | bonus {6} | revive {7} | panel {8} | removeAd {9}",
             cat.score, saveLoad.coin, saveLoad.bestscore, cat.breadStackDid.childCount, incoming,
             KnockedOut ? "knocked out" : InAir ? "jump" : "idle", cat.bonusScoreObj.activeSelf ? bonus.text : "-",
