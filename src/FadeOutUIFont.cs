@@ -30,7 +30,7 @@ public class FadeOutUIFont : MonoBehaviour
         if (cTime < delayTime)
             return;
 
-        myText.color = new Color(myText.color.r, myText.color.g, myText.color.b, 1 - (cTime / hideTime));
+        myText.color = new Color(myText.color.r, myText.color.g, myText.color.b, 1 - ((cTime - delayTime) / (hideTime - delayTime)));
 
         if(cTime >= hideTime)
         {

@@ -314,7 +314,7 @@ public class GameTests : IDisposable
         Wait(3.4f);
         Assert.Equal(1, hint.color.a);
         Wait(0.3f);
-        Assert.InRange(hint.color.a, 0.01f, 0.99f);
+        Assert.InRange(hint.color.a, 0.7f, 0.9f);
         Assert.True(scene.hint.activeSelf);
         Wait(0.9f);
         Assert.False(scene.hint.activeSelf);
