@@ -41,8 +41,6 @@ public class BreadManager : MonoBehaviour
                 makingZPos -= 0.01f; //빵 쌓이면서 코의 사이즈가 커지므로 빵생상의 y값만 바궈주면 빵 쌓일때 정각을 이루지 못하고, Angular Drag를 엄청 높히고 낮추고 하면 짜증난다 - > z값을 조금씩 멀게 해줌으로써 뎁스를 조금씩 줄이고 Angular Drag로 최대한 빨리 회전 멈추게 해서 해결
                 BI.transform.parent = breadStackTr;
 
-                float inbspeed = bspeed;
-
                 bspeed = Mathf.Clamp(UnityEngine.Random.Range(1f, 1.8f) - Mathf.Clamp(breadCnt * 0.005f, 0.005f, 0.5f), 0.89f, 2f);
 
                 if(tTIme < 0.5f && bspeed < 1f)
