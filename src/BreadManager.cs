@@ -8,7 +8,7 @@ public class BreadManager : MonoBehaviour
 
     bool playState = false;
     private float cTime = 0;
-    private float tTIme = 0.89f;
+    private float tTime = 0.89f;
     private int breadCnt;
     private float bspeed = 0;
 
@@ -26,7 +26,7 @@ public class BreadManager : MonoBehaviour
         {
             cTime += Time.deltaTime;
 
-            if(cTime > tTIme)
+            if(cTime > tTime)
             {
                 cTime = 0;
                 GameObject BI = (GameObject)Instantiate(breadPrefabs[UnityEngine.Random.Range(0, breadPrefabs.Length)]);
@@ -43,13 +43,13 @@ public class BreadManager : MonoBehaviour
 
                 bspeed = Mathf.Clamp(UnityEngine.Random.Range(1f, 1.8f) - Mathf.Clamp(breadCnt * 0.005f, 0.005f, 0.5f), 0.89f, 2f);
 
-                if(tTIme < 0.5f && bspeed < 1f)
+                if(tTime < 0.5f && bspeed < 1f)
                 {
                     bspeed += 0.35f;
                 }
 
                 iTween.MoveTo(BI, iTween.Hash("x", 0f, "easetype", iTween.EaseType.linear, "time", bspeed));
-                tTIme = bspeed + UnityEngine.Random.Range(-0.25f, 0.5f);
+                tTime = bspeed + UnityEngine.Random.Range(-0.25f, 0.5f);
                 ++breadCnt;
             }
         } 
@@ -85,7 +85,7 @@ public class BreadManager : MonoBehaviour
     public void ReviveGame()
     {
 		cTime = 0;
-		tTIme = 2.3f;
+		tTime = 2.3f;
         playState = true;
     }
 
