@@ -11,10 +11,6 @@ public class BonusScore : MonoBehaviour
     public int bonusScore = 1;
     public float tTime = 1f;     //애니메이션 지속시간...
     
-    /// <summary>
-    /// Re-reading colors each enable restarts the fade from the current alpha, so reuse needs alpha
-    /// restored first.
-    /// </summary>
     void OnEnable()
     {
         myText = GetComponent<Text>();
